@@ -1,5 +1,6 @@
 using nom.tam.fits;
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 namespace AutoAstro
@@ -12,16 +13,20 @@ namespace AutoAstro
         [STAThread]
         static void Main(string[] args)
         {
-            // Opens the reference image and takes its first header-data unit, cast to ImageHDU; a
-            // file whose first unit is not an image throws here, before the main window opens.
-            Fits f = new Fits("C:\\astro\\m1\\ref.fit");
-            ImageHDU hdu = (ImageHDU)f.ReadHDU();
-            var header = hdu.Header;
-
-
-            if (header.GetStringValue("DATE-OBS") != "")
+            // Opens the reference image, where there is one, and takes its first header-data unit, cast
+            // to ImageHDU; a file whose first unit is not an image throws here, before the main window opens.
+            if (File.Exists("C:\\astro\\m1\\ref.fit"))
             {
-                String TIME_OBS = header.GetStringValue("DATE-OBS");
+                Fits f = new Fits("C:\\astro\\m1\\ref.fit");
+                ImageHDU hdu = (ImageHDU)f.ReadHDU();
+                var header = hdu.Header;
+
+
+                if (header.GetStringValue("DATE-OBS") != "")
+                {
+                    String TIME_OBS = header.GetStringValue("DATE-OBS");
+                }
+                f.Close();
             }
 
 

@@ -1,5 +1,6 @@
 // Stand-in for the nom.tam.fits library, which no package registry serves here: only the members that
-// src/Program.cs calls. It reads the first header of a FITS file and gives its cards' values.
+// src/Program.cs calls. It reads the first header of a FITS file, which stays open until Close, and gives its
+// cards' values.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,10 +11,12 @@ namespace nom.tam.fits
     public class Fits
     {
         private readonly String path;
+        private readonly BinaryReader file;
 
         public Fits(String path)
         {
             this.path = path;
+            file = new BinaryReader(File.OpenRead(path));
         }
 
         // Reads the first header, 80-character cards in 2880-byte blocks up to END: an ImageHDU for a
@@ -21,22 +24,24 @@ namespace nom.tam.fits
         public BasicHDU ReadHDU()
         {
             Header header = new Header();
-            using (BinaryReader file = new BinaryReader(File.OpenRead(path)))
+            for (byte[] block = file.ReadBytes(2880); block.Length == 2880; block = file.ReadBytes(2880))
             {
-                for (byte[] block = file.ReadBytes(2880); block.Length == 2880; block = file.ReadBytes(2880))
+                for (int i = 0; i < 2880; i += 80)
                 {
-                    for (int i = 0; i < 2880; i += 80)
+                    String card = Encoding.ASCII.GetString(block, i, 80);
+                    if (card.Substring(0, 8).Trim() == "END")
                     {
-                        String card = Encoding.ASCII.GetString(block, i, 80);
-                        if (card.Substring(0, 8).Trim() == "END")
-                        {
-                            return header.GetStringValue("SIMPLE") == "T" ? new ImageHDU(header) : new BasicHDU(header);
-                        }
-                        header.Add(card);
+                        return header.GetStringValue("SIMPLE") == "T" ? new ImageHDU(header) : new BasicHDU(header);
                     }
+                    header.Add(card);
                 }
             }
             throw new IOException("No END card in the first header of " + path);
+        }
+
+        public void Close()
+        {
+            file.Close();
         }
     }
 

@@ -1,7 +1,10 @@
 using System;
+using System.Data.SQLite;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 // Every test starts the program's MainForm, which answers on localhost:8080, so they run one at a time.
@@ -60,13 +63,40 @@ namespace AutoAstro.Tests
             }
         }
 
+        // Runs SQL on the program's database through a connection of the test's own.
+        static void sql(String command)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection("Data Source=AutoAstro.sqlite"))
+            {
+                conn.Open();
+                new SQLiteCommand(command, conn).ExecuteNonQuery();
+            }
+        }
+
         [Fact]
         public void StartAnswersOnANewDatabase()
         {
-            start();
-            Assert.Equal("[]", http("/api/how"));
-            Assert.Equal("{\"ra\":\"05 35.3\",\"dec\":\"-05 23\"}", http("/api/catalog?object=M42"));
-            http("/", status: HttpStatusCode.NotFound);
+            // The program itself, where there is no reference image C:\astro\m1\ref.fit.
+            using (Process program = Process.Start(new ProcessStartInfo("mono", "\"" + typeof(MainForm).Assembly.Location + "\"") { UseShellExecute = false }))
+            {
+                try
+                {
+                    String setups = null;
+                    for (int i = 0; setups == null && i < 150; i++)
+                    {
+                        try { setups = http("/api/how"); }
+                        catch (Exception) { Assert.False(program.HasExited, "the program ended"); Thread.Sleep(200); }
+                    }
+                    Assert.Equal("[]", setups);
+                    Assert.Equal("{\"ra\":\"05 35.3\",\"dec\":\"-05 23\"}", http("/api/catalog?object=M42"));
+                    http("/", status: HttpStatusCode.NotFound);
+                }
+                finally
+                {
+                    program.Kill();
+                    program.WaitForExit();
+                }
+            }
         }
 
         [Fact]
@@ -82,6 +112,12 @@ namespace AutoAstro.Tests
             Assert.Equal("{\"id\":2,\"name\":\"Ha 3nm\",\"filters\":[\"Ha\",\"OIII\"]}", http("/api/how/2"));
             Assert.Equal("{\"status\":200}", http("/api/how/1/remove", ""));
             Assert.Equal("[{\"id\":2,\"name\":\"Ha 3nm\",\"filters\":[\"Ha\",\"OIII\"]}]", http("/api/how"));
+
+            // Ids go on past 32767.
+            sql("UPDATE how SET rowid = 32767");
+            Assert.Equal("{\"id\":32768,\"status\":200}", http("/api/how/create", "{\"name\":\"OIII\",\"filters\":[\"OIII\"]}"));
+            Assert.Equal("{\"id\":32768,\"name\":\"OIII\",\"filters\":[\"OIII\"]}", http("/api/how/32768"));
+            Assert.EndsWith(",{\"id\":32768,\"name\":\"OIII\",\"filters\":[\"OIII\"]}]", http("/api/how"));
         }
 
         [Fact]
@@ -109,6 +145,12 @@ namespace AutoAstro.Tests
             Assert.StartsWith("[{\"id\":1,\"priority\":9", http("/api/task"));
             Assert.Equal("{\"status\":200}", http("/api/task/2/remove", ""));
             Assert.Equal("null", http("/api/task/2"));
+
+            // Ids go on past 32767.
+            sql("UPDATE task SET rowid = 32767");
+            Assert.Equal("{\"id\":32768,\"status\":200}", http("/api/task/create", "{\"priority\":5,\"obj\":\"M 1\",\"how\":[{\"id\":2}],\"note\":\"crab\"}"));
+            Assert.StartsWith("{\"id\":32768,\"priority\":5,\"obj\":\"M 1\"", http("/api/task/32768"));
+            Assert.Contains("{\"id\":32768,", http("/api/task"));
         }
 
         [Fact]

@@ -153,11 +153,10 @@ namespace AutoAstro.REST
             char[] delimiterChars = { '=' };
             String[] param = new String[2];
 
-            // Unescaping happens before the split, so an encoded '&' or '=' inside a value breaks
-            // the pairing.
-            foreach (String pair in Uri.UnescapeDataString(parameters[1]).Split(delimiterPair))
+            // Key and value are unescaped after the split, so an encoded '&' or '=' stays in its value.
+            foreach (String pair in parameters[1].Split(delimiterPair))
             {
-                param = pair.Split(delimiterChars);
+                param = Array.ConvertAll(pair.Split(delimiterChars), Uri.UnescapeDataString);
                 // Pairs without exactly one '=' are dropped, and the first occurrence of a
                 // repeated key is the one kept.
                 if (param.Length != 2) continue;

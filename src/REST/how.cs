@@ -59,10 +59,11 @@ namespace AutoAstro.REST
         //  POST ./api/how/id/remove  - remove
         protected override byte[] remove(Int64 id)
         {
-            repo.remove(id);
+            // Status 500 after an SQLite error.
+            bool removed = repo.remove(id);
 
             Dictionary<string, Object> ret = new Dictionary<string, Object>();
-            ret.Add("status", 200);
+            ret.Add("status", removed ? 200 : 500);
 
             return Encoding.UTF8.GetBytes(GetUnicodeString(JsonConvert.SerializeObject(ret)));
         }

@@ -61,11 +61,11 @@ namespace AutoAstro.REST
         //  POST ./api/task/id/remove  - remove
         protected override byte[] remove(Int64 id)
         {
-            // Status 200 is returned whether or not a row with this id existed.
-            repo.remove(id);
+            // Status 200 is returned whether or not a row with this id existed, 500 after an SQLite error.
+            bool removed = repo.remove(id);
 
             Dictionary<string, Object> ret = new Dictionary<string, Object>();
-            ret.Add("status", 200);
+            ret.Add("status", removed ? 200 : 500);
 
             return Encoding.UTF8.GetBytes(GetUnicodeString(JsonConvert.SerializeObject(ret)));
         }

@@ -62,23 +62,26 @@ namespace AutoAstro.Repo
                 }
             }
 
-            SQLiteCommand cmd = conn.CreateCommand();
-            // Matches either the main or the alternative designation and takes only the first hit.
-            cmd.CommandText = "SELECT * from SAC WHERE OBJECT = @object or OTHER = @object limit 1";
-
-            cmd.Parameters.Add(new SQLiteParameter("@object", obj));
-            SQLiteDataReader rdr = cmd.ExecuteReader();
-
-            Dictionary<string, string> ret = new Dictionary<string, string>();
-            // When no row matches, an empty dictionary is returned, which serialises as an empty
-            // JSON object.
-            if (rdr.Read())
+            using (SQLiteCommand cmd = conn.CreateCommand())
             {
-                ret["ra"] = rdr["RA"].ToString();
-                ret["dec"] = rdr["DEC"].ToString();
-            }
+                // Matches either the main or the alternative designation and takes only the first hit.
+                cmd.CommandText = "SELECT * from SAC WHERE OBJECT = @object or OTHER = @object limit 1";
 
-            return ret;
+                cmd.Parameters.Add(new SQLiteParameter("@object", obj));
+                using (SQLiteDataReader rdr = cmd.ExecuteReader())
+                {
+                    Dictionary<string, string> ret = new Dictionary<string, string>();
+                    // When no row matches, an empty dictionary is returned, which serialises as an empty
+                    // JSON object.
+                    if (rdr.Read())
+                    {
+                        ret["ra"] = rdr["RA"].ToString();
+                        ret["dec"] = rdr["DEC"].ToString();
+                    }
+
+                    return ret;
+                }
+            }
         }
     }
 }

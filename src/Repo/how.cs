@@ -44,7 +44,8 @@ namespace AutoAstro.Repo
             }
         }
 
-        public void remove(long id)
+        // Returns false after logging an SQLite error.
+        public bool remove(long id)
         {
             try
             {
@@ -54,10 +55,13 @@ namespace AutoAstro.Repo
                 //delete the object from repository
                 cmd.ExecuteNonQuery();
                 cmd.ExecuteNonQuery();
+                return true;
             }
             catch (SQLiteException e)
             {
                 new log(e.Message, "SQLite error");
+
+                return false;
             }
         }
 
@@ -90,13 +94,13 @@ namespace AutoAstro.Repo
             List<Entity.how> list = new List<Entity.how>();
 
             // rowid is selected explicitly because _load reads the id from that column.
-            SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM how;", this.conn);
-            SQLiteDataReader record = cmd.ExecuteReader();
-
-
-            while (record.Read())
+            using (SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM how;", this.conn))
+            using (SQLiteDataReader record = cmd.ExecuteReader())
             {
-                list.Add(_load(record));
+                while (record.Read())
+                {
+                    list.Add(_load(record));
+                }
             }
 
             return list;
@@ -106,25 +110,27 @@ namespace AutoAstro.Repo
         {
             Entity.how ret = new Entity.how();
 
-            SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM how WHERE rowid = @id;", this.conn);
-            cmd.Parameters.Add(new SQLiteParameter("@id", id));
-            SQLiteDataReader record = cmd.ExecuteReader();
-
-            // Returns null when no row has this id, which the JSON layer serialises as null.
-            if (!record.Read())
+            using (SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM how WHERE rowid = @id;", this.conn))
             {
-                return null;
+                cmd.Parameters.Add(new SQLiteParameter("@id", id));
+                using (SQLiteDataReader record = cmd.ExecuteReader())
+                {
+                    // Returns null when no row has this id, which the JSON layer serialises as null.
+                    if (!record.Read())
+                    {
+                        return null;
+                    }
+
+
+                    return _load(record);
+                }
             }
-
-
-            return _load(record);
         }
 
         private Entity.how _load(SQLiteDataReader reader)
         {
             Entity.how ret = new Entity.how();
-            // Convert.ToInt16 throws OverflowException once rowid passes 32767.
-            ret.id = Convert.ToInt16(reader["rowid"]);
+            ret.id = Convert.ToInt64(reader["rowid"]);
             ret.name = reader["name"].ToString();
             // The filter list is rebuilt from the same string form that create and update store.
             ret.getFiltersFromString(reader["filters"].ToString());

@@ -76,7 +76,8 @@ namespace AutoAstro.Repo
             }
         }
 
-        public void remove(long id)
+        // Returns false after logging an SQLite error.
+        public bool remove(long id)
         {
             try
             {
@@ -86,10 +87,13 @@ namespace AutoAstro.Repo
                 //delete the object from repository
                 cmd.ExecuteNonQuery();
                 cmd.ExecuteNonQuery();
+                return true;
             }
             catch (SQLiteException e)
             {
                 new log(e.Message, "SQLite error");
+
+                return false;
             }
         }
 
@@ -132,15 +136,15 @@ namespace AutoAstro.Repo
         {
             List<Entity.task> list = new List<Entity.task>();
             // Highest priority comes first in the list.
-            SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM task ORDER BY priority DESC;", this.conn);
-            SQLiteDataReader record = cmd.ExecuteReader();
-
-
-            while (record.Read())
+            using (SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM task ORDER BY priority DESC;", this.conn))
+            using (SQLiteDataReader record = cmd.ExecuteReader())
             {
-                // List mode skips the note so that list replies stay small; only a single load
-                // carries it.
-                list.Add(_load(record, "list"));
+                while (record.Read())
+                {
+                    // List mode skips the note so that list replies stay small; only a single load
+                    // carries it.
+                    list.Add(_load(record, "list"));
+                }
             }
 
             return list;
@@ -150,17 +154,20 @@ namespace AutoAstro.Repo
         {
             Entity.task ret = new Entity.task();
 
-            SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM task WHERE rowid = @id;", this.conn);
-            cmd.Parameters.Add(new SQLiteParameter("@id", id));
-            SQLiteDataReader record = cmd.ExecuteReader();
-
-            if (!record.Read())
+            using (SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM task WHERE rowid = @id;", this.conn))
             {
-                return null;
+                cmd.Parameters.Add(new SQLiteParameter("@id", id));
+                using (SQLiteDataReader record = cmd.ExecuteReader())
+                {
+                    if (!record.Read())
+                    {
+                        return null;
+                    }
+
+
+                    return _load(record, "load");
+                }
             }
-
-
-            return _load(record, "load");
         }
 
         /// <summary>
@@ -174,9 +181,9 @@ namespace AutoAstro.Repo
             how h = new how(this.conn);
 
             Entity.task ret = new Entity.task();
-            // rowid and every numeric column go through Convert.ToInt16, which throws on values
+            // Every numeric column but rowid goes through Convert.ToInt16, which throws on values
             // outside -32768..32767 or on NULL.
-            ret.id = Convert.ToInt16(record["rowid"]);
+            ret.id = Convert.ToInt64(record["rowid"]);
             ret.priority = Convert.ToInt16(record["priority"]);
             ret.obj = record["object"].ToString();
             ret.ra = record["ra"].ToString();
