@@ -34,7 +34,6 @@ namespace AutoAstro.REST
 
                 case 4:
                     {
-                        String action = url[3];
                         return new byte[0];
                     }
 

@@ -108,8 +108,6 @@ namespace AutoAstro.Repo
 
         public Entity.how load(long id)
         {
-            Entity.how ret = new Entity.how();
-
             using (SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM how WHERE rowid = @id;", this.conn))
             {
                 cmd.Parameters.Add(new SQLiteParameter("@id", id));

@@ -152,8 +152,6 @@ namespace AutoAstro.Repo
 
         public Entity.task load(long id)
         {
-            Entity.task ret = new Entity.task();
-
             using (SQLiteCommand cmd = new SQLiteCommand("SELECT rowid, * FROM task WHERE rowid = @id;", this.conn))
             {
                 cmd.Parameters.Add(new SQLiteParameter("@id", id));
