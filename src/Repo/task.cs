@@ -193,7 +193,7 @@ namespace AutoAstro.Repo
             ret.moonTill = Convert.ToInt16(record["moon_phase_max"]);
             ret.whenDegree = Convert.ToInt16(record["when_above"]);
             ret.whenCulmHour = Convert.ToInt16(record["when_culm"]);
-            ret.whenCulmDirection = record["when_culm_type"].ToString(); ;
+            ret.whenCulmDirection = record["when_culm_type"].ToString();
             ret.hours = Convert.ToInt16(record["hours"]);
 
             if (mode != "list")
